@@ -45,23 +45,22 @@ Physics.IgnoreCollision(ignoreCollisions[c].collider, collider);
 	
 
 	/// <summary>
-	/// Each assignment replaces the whole constraint mask, so after this method only the rotation
-	/// freezes are left in place.
+	/// Freezes the locked position axes and all rotation.
 	/// </summary>
 	public void setUpConstraints  () { 
  		if(lockX){
-  		rigidbody.constraints = RigidbodyConstraints.FreezePositionX;
+  		rigidbody.constraints |= RigidbodyConstraints.FreezePositionX;
   		}
 		if(lockY){
 
-  		rigidbody.constraints = RigidbodyConstraints.FreezePositionY;
+  		rigidbody.constraints |= RigidbodyConstraints.FreezePositionY;
   		}
   		if(lockZ){
 
-  		rigidbody.constraints = RigidbodyConstraints.FreezePositionZ;
+  		rigidbody.constraints |= RigidbodyConstraints.FreezePositionZ;
   		}
 	
-  		rigidbody.constraints = RigidbodyConstraints.FreezeRotationX | RigidbodyConstraints.FreezeRotationY | RigidbodyConstraints.FreezeRotationZ;
+  		rigidbody.constraints |= RigidbodyConstraints.FreezeRotationX | RigidbodyConstraints.FreezeRotationY | RigidbodyConstraints.FreezeRotationZ;
 	} 
 
 

@@ -126,6 +126,16 @@ public class JobTests
     }
 
     [Fact]
+    public void StartFreezesLockedPositionAxesAndAllRotation()
+    {
+        BlockMovement block = Block(0);
+        block.lockX = block.lockZ = true;
+        Engine.Step();
+        Assert.Equal(RigidbodyConstraints.FreezePositionX | RigidbodyConstraints.FreezePositionZ | RigidbodyConstraints.FreezeRotationX
+            | RigidbodyConstraints.FreezeRotationY | RigidbodyConstraints.FreezeRotationZ, block.rigidbody.constraints);
+    }
+
+    [Fact]
     public void ContactWithAnIgnoredObjectChangesNothing()
     {
         BlockMovement block = Block(.83f);
