@@ -14,7 +14,7 @@ namespace UnityEngine
         static readonly HashSet<MonoBehaviour> started = new HashSet<MonoBehaviour>();
         static GameObject pressed;
 
-        // A fresh scene, with no objects and no input.
+        // A fresh scene: no objects, and the mouse up at the origin.
         public static void Reset()
         {
             objects.Clear(); coroutines.Clear(); ignored.Clear(); started.Clear();
