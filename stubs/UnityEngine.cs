@@ -55,7 +55,7 @@ namespace UnityEngine
         public AudioSource audio => gameObject.Get<AudioSource>();
         public Component GetComponent(string type) => gameObject.GetComponent(type);
 
-        // This object first, then the objects under its transform.
+        // The first of this object and the objects under its transform, in creation order.
         public Component GetComponentInChildren(Type type) =>
             Engine.objects.Where(o => o.transform.IsUnder(transform)).SelectMany(o => o.components).FirstOrDefault(type.IsInstanceOfType);
     }
