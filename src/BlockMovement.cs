@@ -286,7 +286,7 @@ public float RoundNum (float num){
             if (!Physics.Raycast (mainCamera.ScreenPointToRay (Input.mousePosition), out hit, 100)) 
             {return;}
             // We need to hit a rigidbody that is not kinematic 
-            if (!hit.rigidbody || hit.rigidbody.isKinematic)
+            if (!hit.rigidbody || hit.rigidbody.isKinematic || hit.rigidbody != rigidbody)
 			{ return;}
             // The dragger object is created on the first click and then reused; its kinematic body
             // is moved by hand, and the fixed joint pulls the clicked body along with it.
@@ -299,9 +299,7 @@ public float RoundNum (float num){
  
             springJoint.transform.position = hit.point; 
             if (attachToCenterOfMass) { 
-                // The center of mass is converted with this block's transform, while the position
-                // comes from the hit body.
-                Vector3 anchor = transform.TransformDirection(hit.rigidbody.centerOfMass) + hit.rigidbody.transform.position; 
+                Vector3 anchor = hit.rigidbody.transform.TransformDirection(hit.rigidbody.centerOfMass) + hit.rigidbody.transform.position; 
                 anchor = springJoint.transform.InverseTransformPoint(anchor); 
                 springJoint.anchor = anchor; 
             } 

@@ -85,6 +85,7 @@ public class JobTests
     public void BlockDragsAlongBeamAxisOnlyAndSnapsOnRelease()
     {
         BlockMovement block = Block(0);
+        Block(5);
         block.lockX = true;
         player.beam = 0;
         Engine.Step();
