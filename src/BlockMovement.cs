@@ -243,18 +243,18 @@ if(stillIn)
 /// 0.04, and the result is -0.3. A step of zero makes % return NaN.
 /// </summary>
 public float RoundNum (float num){ 
-	float big = num%lockToNearest;
-	if(big < 0){
-		big += lockToNearest;
+	float remainder = num%lockToNearest;
+	if(remainder < 0){
+		remainder += lockToNearest;
 	}
 	
-	if(big >= (lockToNearest*.5f)){
+	if(remainder >= (lockToNearest*.5f)){
  		
- 		return num - big + lockToNearest;
+ 		return num - remainder + lockToNearest;
  		}
  	else{
  	
- 	return num - big;
+ 	return num - remainder;
  	}
 
 
