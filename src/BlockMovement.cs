@@ -22,7 +22,7 @@ private Vector3 tweenTo;
 
  	
  	
-    private FixedJoint springJoint; 
+    private FixedJoint dragJoint; 
 	
 	private bool isSafe = true;
  	private Vector3 lastSafe;
@@ -290,24 +290,24 @@ public float RoundNum (float num){
 			{ return;}
             // The dragger object is created on the first click and then reused; its kinematic body
             // is moved by hand, and the fixed joint pulls the clicked body along with it.
-            if (!springJoint) { 
+            if (!dragJoint) { 
                 GameObject go = new GameObject("Rigidbody dragger"); 
                 Rigidbody body = go.AddComponent("Rigidbody") as Rigidbody; 
-                springJoint = (FixedJoint)go.AddComponent("FixedJoint"); 
+                dragJoint = (FixedJoint)go.AddComponent("FixedJoint"); 
                 body.isKinematic = true; 
             } 
  
-            springJoint.transform.position = hit.point; 
+            dragJoint.transform.position = hit.point; 
             if (attachToCenterOfMass) { 
                 Vector3 anchor = hit.rigidbody.transform.TransformDirection(hit.rigidbody.centerOfMass) + hit.rigidbody.transform.position; 
-                anchor = springJoint.transform.InverseTransformPoint(anchor); 
-                springJoint.anchor = anchor; 
+                anchor = dragJoint.transform.InverseTransformPoint(anchor); 
+                dragJoint.anchor = anchor; 
             } 
             else { 
-                springJoint.anchor = Vector3.zero; 
+                dragJoint.anchor = Vector3.zero; 
             } 
  
-            springJoint.connectedBody = hit.rigidbody; 
+            dragJoint.connectedBody = hit.rigidbody; 
  
  			
             StartCoroutine ("DragObject", hit.distance); 
@@ -326,24 +326,24 @@ public float RoundNum (float num){
 public IEnumerator DragObject  (float distance)  { 
      
 
- float oldDrag  = springJoint.connectedBody.drag; 
- float oldAngularDrag  = springJoint.connectedBody.angularDrag; 
- springJoint.connectedBody.drag = drag; 
- springJoint.connectedBody.angularDrag = angularDrag; 
+ float oldDrag  = dragJoint.connectedBody.drag; 
+ float oldAngularDrag  = dragJoint.connectedBody.angularDrag; 
+ dragJoint.connectedBody.drag = drag; 
+ dragJoint.connectedBody.angularDrag = angularDrag; 
  Camera mainCamera  = FindCamera(); 
  while (Input.GetMouseButton (0) && isSafe) { 
      Ray ray  = mainCamera.ScreenPointToRay (Input.mousePosition); 
  		
      // The grab point stays at its first hit distance along the mouse ray.
-     springJoint.transform.position = ray.GetPoint(distance); 
+     dragJoint.transform.position = ray.GetPoint(distance); 
 
      
      yield return null; 
  } 
- if (springJoint.connectedBody) { 
-     springJoint.connectedBody.drag = oldDrag; 
-     springJoint.connectedBody.angularDrag = oldAngularDrag; 
-     springJoint.connectedBody = null; 
+ if (dragJoint.connectedBody) { 
+     dragJoint.connectedBody.drag = oldDrag; 
+     dragJoint.connectedBody.angularDrag = oldAngularDrag; 
+     dragJoint.connectedBody = null; 
  } 
 } 
 
